@@ -152,7 +152,6 @@ namespace InterfazObrilia
                 if (StringUtils.IsNullOrWhiteSpace(MerchantId)) error = "El parámetro MerchantId definido para la interfaz no puede ser vacío.";
                 if (StringUtils.IsNullOrWhiteSpace(SitefIP)) error = "El parámetro SitefIP definido para la interfaz no puede ser vacío.";
                 if (StringUtils.IsNullOrWhiteSpace(StoreID)) error = "El parámetro StoreID definido para la interfaz no puede ser vacío.";
-                if (StringUtils.IsNullOrWhiteSpace(StoreID)) error = "El parámetro SiStoreIDtefIP definido para la interfaz no puede ser vacío.";
 
                 if (!StringUtils.IsNullOrWhiteSpace(error))
                 {
