@@ -57,7 +57,7 @@ namespace InterfazObrilia.Tests
         }
 
         private static FacturaMedioPago Efectivo(decimal monto) =>
-            new FacturaMedioPago { TipoMPago = TipoMPago.Efectivo, Monto = monto, Descripcion = "Efectivo", TarjetaCreditoEsDebito = false };
+            new FacturaMedioPago { TipoMPago = TipoMPago.Efectivo, Monto = monto, Descripcion = "Efectivo" };
 
         private static FacturaMedioPago Visa(decimal monto, bool debito) =>
             new FacturaMedioPago { TipoMPago = TipoMPago.TarjetaCredito, Monto = monto, Descripcion = "Visa", TarjetaCreditoCodigo = "VISA",
