@@ -57,9 +57,9 @@ namespace InterfazObrilia
             // e.g. 1234.5 becomes "1234.50" with no grouping.
             this.Price = string.Format(new System.Globalization.CultureInfo("en-US"), "{0:0.00}", line.PrecioLineaImpuestoInc);
             this.DiscountPercentage = string.Format(new System.Globalization.CultureInfo("en-US"), "{0:0.00}", line.Descuento);
-            // Discount amount is the tax-included price minus the line total, e.g. 121.00 - 108.90
-            // = 12.10; it comes out negative if the total exceeds the price.
-            decimal importeDescuento = line.PrecioLineaImpuestoInc - line.TotalLinea;
+            // Discount amount is the tax-included unit price times the quantity minus the line
+            // total, e.g. 2 x 121.00 - 217.80 = 24.20; it comes out negative if the total is higher.
+            decimal importeDescuento = line.PrecioLineaImpuestoInc * line.Cantidad - line.TotalLinea;
             this.DiscountAmount = string.Format(new System.Globalization.CultureInfo("en-US"), "{0:0.00}", importeDescuento);
             this.Amount = string.Format(new System.Globalization.CultureInfo("en-US"), "{0:0.00}", line.TotalLinea);
         }

@@ -68,7 +68,7 @@ namespace InterfazObrilia.Tests
             Referencia = "REF-42", SerieInterna = "3", NumeroInterno = 42, FechaDocumento = new DateTime(2026, 12, 13, 9, 30, 5),
             TipoDocumentoEsDevolucion = devolucion, TipoDocumentoArgentinaLetra = "B", TipoDocumentoModo = ModoTipoDocumento.Electronica,
             ImpuestoEmpresaTasa = 21, TotalImpuestos = 21, TotalNeto = 100, TotalFinalIVAIncl = 121,
-            LineasReales = { new FacturaLinea { CodigoSKU = "SKU-1", TextoLinea = "Pintura", Cantidad = 1, PrecioLineaImpuestoInc = 121,
+            LineasReales = { new FacturaLinea { CodigoSKU = "SKU-1", TextoLinea = "Pintura", Cantidad = 2, PrecioLineaImpuestoInc = 60.5m,
                                                 TotalLinea = 121, Impuesto = 21, TotalImpuesto = 21 } },
             IFacturaMediosPagoSinVales = mediosPago.ToList()
         };
@@ -100,6 +100,7 @@ namespace InterfazObrilia.Tests
             var factura = json["Invoice"][0];
             Assert.Equal("SALE", (string)json["SaleTicketType"]);
             Assert.Equal("SKU-1", (string)factura["Products"][0]["ProductSKU"]);
+            Assert.Equal("0.00", (string)factura["Products"][0]["DiscountAmount"]);
             Assert.Equal("21.00", (string)factura["IVA"][0]["Amount"]);
             Assert.Equal(new[] { "Efectivo", "Tarjeta de Credito" }, factura["PaymentValues"].Select(p => (string)p["Type"]));
         }
