@@ -116,12 +116,9 @@ namespace InterfazObrilia
                 string jsonLength = LengthString(json);
                 string tags = GenerateTAGString(dTO);
 
-                // The value 100 is replaced right away. It only has meaning if the call throws
-                // before assigning.
-                int response = 100;
                 // The tags go first and the ANF block with the JSON goes last, in one string. The
                 // second argument is passed as "0".
-                response = EnviaInformacoesSiTef(tags + "ANF" + jsonLength + json, "0");
+                int response = EnviaInformacoesSiTef(tags + "ANF" + jsonLength + json, "0");
 
                 // Any code other than zero is treated as a rejection. The exception text always
                 // says -41, but the real code is in the formatted message.

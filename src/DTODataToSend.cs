@@ -45,9 +45,8 @@ namespace InterfazObrilia
         private bool esVentaCredito(IFactura fact)
         {
             // The Any() also covers cash and cheque lines, not only cards.
-            var esCredito = fact.IFacturaMediosPagoSinVales.Where(x => !x.TarjetaCreditoEsDebito)
+            return fact.IFacturaMediosPagoSinVales.Where(x => !x.TarjetaCreditoEsDebito)
                                             .Any();
-            return esCredito;
         }
 
 
@@ -58,7 +57,7 @@ namespace InterfazObrilia
         public string TipoVenta { get; set; }
         public string OperacionFiscal { get; set; }
         public string SiTefCode { get; set; }
-        public System.Data.Common.DbConnection SqlConn { get; set; }
+        public DbConnection SqlConn { get; set; }
         public string Terminal { get; set; }
         public List<DTODataToSendMP> LineasMP { get; set; }
     }
@@ -76,7 +75,7 @@ namespace InterfazObrilia
         private const int hostPrisma = 2;
 
         // PARA LOS MEDIOS DE PAGO NORMALES
-        public DTODataToSendMP(IFacturaMedioPago facturaMP, List<IMapeoCodigosSistema> listaMapeosMP, long id, System.Data.Common.DbConnection sqlConn)
+        public DTODataToSendMP(IFacturaMedioPago facturaMP, List<IMapeoCodigosSistema> listaMapeosMP, long id, DbConnection sqlConn)
         {
             // Every type not matched below is reported with 'E' and an empty identifier prefix.
             this.charPago = 'E';
@@ -168,7 +167,7 @@ namespace InterfazObrilia
             }
         }
 
-        private string GetBIN(System.Data.Common.DbConnection db, IFacturaMedioPago factMP)
+        private string GetBIN(DbConnection db, IFacturaMedioPago factMP)
         {
             // The {0} and {1} placeholders are passed as query parameters, not joined into the
             // text. Null values are replaced with "".
@@ -185,7 +184,7 @@ namespace InterfazObrilia
 
 
         // PARA LOS VALES REALES
-        public DTODataToSendMP(IFacturaLinea lineaValeMP, List<IMapeoCodigosSistema> mapeoCodigosSistemas, long id, System.Data.Common.DbConnection sqlConn)
+        public DTODataToSendMP(IFacturaLinea lineaValeMP, List<IMapeoCodigosSistema> mapeoCodigosSistemas, long id, DbConnection sqlConn)
         {
             this.charPago = 'O';
             // This expects that the line also implements IFacturaMedioPago. Otherwise facturaMP is
@@ -204,7 +203,6 @@ namespace InterfazObrilia
             this.Descripcion = "Vale";
             this.CodTarjeta = "";
             this.TipoPago = "O";
-            this.Autorizacion = "";
             this.esVale = true;
         }
 

@@ -44,14 +44,13 @@ namespace InterfazObrilia
             // fields come from the parameters only.
             LoadInterfazObrilia(null, parametros);
 
-            ObriliaJSON json = new ObriliaJSON(serie.ToString(), numero.ToString(), SiTefCode, MerchantID, DocumentMerchant, Terminal, esDevolucion, fechaAnulacion);
+            ObriliaJSON json = new ObriliaJSON(serie, numero.ToString(), SiTefCode, MerchantID, DocumentMerchant, Terminal, esDevolucion, fechaAnulacion);
             string jsonString = JsonConvert.SerializeObject(json);
 
             string jsonLength = CliSiTefFunctions.LengthString(jsonString);
             string tag = "ANF" + jsonLength + jsonString;
 
-            int response = 100;
-            response = CliSiTefFunctions.EnviaInformacoesSiTef(tag, "0");
+            int response = CliSiTefFunctions.EnviaInformacoesSiTef(tag, "0");
 
             // Any code other than zero aborts the report, but the message text does not match this
             // case.

@@ -102,8 +102,8 @@ namespace InterfazObrilia
             // keep the two consistent.
             IVAJSON iva = new IVAJSON()
             {
-                Percentage = string.Format(new CultureInfo("en-US"), "{0:0.00}", fact.TotalImpuestos < (decimal)0.01 ? 0d : fact.ImpuestoEmpresaTasa),
-                AmountDecimal = fact.TotalImpuestos < (decimal)0.01 ? 0m : fact.TotalImpuestos
+                Percentage = string.Format(new CultureInfo("en-US"), "{0:0.00}", fact.TotalImpuestos < 0.01m ? 0d : fact.ImpuestoEmpresaTasa),
+                AmountDecimal = fact.TotalImpuestos < 0.01m ? 0m : fact.TotalImpuestos
             };
               
             // lineas de la facutra
@@ -125,7 +125,7 @@ namespace InterfazObrilia
             }
 
             // A net total under one cent, including zero or a negative amount, is sent as 0.01.
-            this.SubTotal = string.Format(new CultureInfo("en-US"), "{0:0.00}", fact.TotalNeto < (decimal)0.01 ? (decimal)0.01 : fact.TotalNeto);
+            this.SubTotal = string.Format(new CultureInfo("en-US"), "{0:0.00}", fact.TotalNeto < 0.01m ? 0.01m : fact.TotalNeto);
             this.DiscountPercentage = string.Format(new CultureInfo("en-US"), "{0:0.00}", fact.DescuentoTotalPorcentaje);
             // The discount amount is sent only when there is a percentage. Otherwise "0" is sent
             // even if line discounts exist.
@@ -183,8 +183,7 @@ namespace InterfazObrilia
         public InvoiceNumberJSON(IFactura fact)
         {
             // This cast throws unless the invoice is really a FacturaSelectionData.
-            FacturaSelectionData fact2 = (FacturaSelectionData)fact;
-            this.Type = fact2.TipoDocumentoArgentinaLetra;
+            this.Type = ((FacturaSelectionData)fact).TipoDocumentoArgentinaLetra;
             this.FiscalPointSaleNumber = fact.SerieInterna.PadLeft(5, '0');
             this.Number = fact.NumeroInterno.ToString().PadLeft(8, '0');
 
