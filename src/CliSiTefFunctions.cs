@@ -41,7 +41,7 @@ namespace InterfazObrilia
         }
 
         // TAGS QUE SE REPITEN POR CADA MEDIO DE PAGO
-        private static string GenerateTAGSRepertidos(DTODataToSend dTO)
+        private static string GenerateTAGSRepetidos(DTODataToSend dTO)
         {
             string tags = "";
             foreach (DTODataToSendMP mp in dTO.LineasMP)
@@ -93,7 +93,7 @@ namespace InterfazObrilia
                           "005" + LengthString(dTO.FechaTransaccion) + dTO.FechaTransaccion +
                           "006" + LengthString(dTO.TiempoTransaccion) + dTO.TiempoTransaccion;
 
-            // This must agree with the check in GenerateTAGSRepertidos. Only a single card line
+            // This must agree with the check in GenerateTAGSRepetidos. Only a single card line
             // gets the sale type in the header.
             if (dTO.LineasMP.Exists(x => x.EsTarjeta) && dTO.LineasMP.Count == 1)
             {
@@ -101,7 +101,7 @@ namespace InterfazObrilia
             }
 
             tags += "00900001" + dTO.OperacionFiscal;
-            tags += GenerateTAGSRepertidos(dTO);
+            tags += GenerateTAGSRepetidos(dTO);
             return tags;
         }
 

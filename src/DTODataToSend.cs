@@ -98,7 +98,7 @@ namespace InterfazObrilia
                 this.charPago = 'C';
             }
             this.EsDebito = facturaMP.TarjetaCreditoEsDebito;
-            // Kept as a dot-decimal string, and formatted again in GenerateTAGSRepertidos.
+            // Kept as a dot-decimal string, and formatted again in GenerateTAGSRepetidos.
             this.ValorTotal = string.Format(new CultureInfo("en-US"), "{0:0.00}", facturaMP.Monto);
             this.CuatroUltimosTarjeta = facturaMP.NroTarjetaCredito;
 
