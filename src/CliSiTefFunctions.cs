@@ -49,7 +49,7 @@ namespace InterfazObrilia
                 // Formatting with en-US gives a dot as the decimal separator whatever the machine
                 // culture is, so removing the dot gives cents. For example, 1234.5 becomes
                 // "1234.50" and then "123450".
-                string valor = string.Format(new CultureInfo("en-US"), "{0:0.00}", mp.ValorTotal);
+                string valor = string.Format(new CultureInfo(Utils.Constants.CULTURE_INFO_ENUS), "{0:0.00}", mp.ValorTotal);
                 string valorSinPunto = valor.Replace(".", string.Empty);
 
                 // With several payment lines, debit or credit goes in each card line. With a
@@ -57,7 +57,7 @@ namespace InterfazObrilia
                 // twice.
                 if (mp.EsTarjeta && dTO.LineasMP.Count > 1)
                 {
-                    tags += "00700001" + (mp.EsDebito ? "D" : "C");
+                    tags += "00700001" + (mp.EsDebito ? Utils.Constants.TIPO_VENTA_DEBITO : Utils.Constants.TIPO_VENTA_CREDITO);
                 }
 
                 // mp.charPago is a single character, so the fixed length field "00001" after tag

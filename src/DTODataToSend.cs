@@ -20,12 +20,12 @@ namespace InterfazObrilia
             NroFactura = factura.SerieInterna.PadLeft(5, '0') + "-" + factura.NumeroInterno.ToString().PadLeft(8, '0');
             // Fixed patterns without a culture argument. Digits-only output is expected, but the
             // calendar of the current culture still applies.
-            FechaTransaccion = factura.FechaDocumento.ToString("yyyyMMdd");
-            TiempoTransaccion = factura.FechaDocumento.ToString("HHmmss");
+            FechaTransaccion = factura.FechaDocumento.ToString(Utils.Constants.DATE_FORMAT);
+            TiempoTransaccion = factura.FechaDocumento.ToString(Utils.Constants.TIME_FORMAT);
             // A single payment that is not marked debit makes the whole sale "C". Cash lines count
             // too, because their debit flag is what the source reports.
-            TipoVenta = esVentaCredito(factura) ? "C" : "D";
-            OperacionFiscal = factura.TipoDocumentoEsDevolucion ? "A" : "N";
+            TipoVenta = esVentaCredito(factura) ? Utils.Constants.TIPO_VENTA_CREDITO : Utils.Constants.TIPO_VENTA_DEBITO;
+            OperacionFiscal = factura.TipoDocumentoEsDevolucion ? Utils.Constants.TIPO_OPERACION_ANULACION : Utils.Constants.TIPO_OPERACION_NORMAL;
             SiTefCode = parametros.MerchantId;
             Terminal = parametros.TerminalID;
 
@@ -99,7 +99,7 @@ namespace InterfazObrilia
             }
             this.EsDebito = facturaMP.TarjetaCreditoEsDebito;
             // Kept as a dot-decimal string, and formatted again in GenerateTAGSRepetidos.
-            this.ValorTotal = string.Format(new CultureInfo("en-US"), "{0:0.00}", facturaMP.Monto);
+            this.ValorTotal = string.Format(new CultureInfo(Utils.Constants.CULTURE_INFO_ENUS), "{0:0.00}", facturaMP.Monto);
             this.CuatroUltimosTarjeta = facturaMP.NroTarjetaCredito;
 
             // Tag 019 needs a value, so a missing card number is replaced by a placeholder.
@@ -190,7 +190,7 @@ namespace InterfazObrilia
             // This expects that the line also implements IFacturaMedioPago. Otherwise facturaMP is
             // null and reading Monto throws.
             IFacturaMedioPago facturaMP = lineaValeMP as IFacturaMedioPago;
-            this.ValorTotal = string.Format(new CultureInfo("en-US"), "{0:0.00}", facturaMP.Monto);
+            this.ValorTotal = string.Format(new CultureInfo(Utils.Constants.CULTURE_INFO_ENUS), "{0:0.00}", facturaMP.Monto);
             this.CuatroUltimosTarjeta = "";
             this.Cuotas = "1";
             this.DispositivoEntrada = dispositivoEntradaComputadora.ToString();

@@ -22,7 +22,7 @@ namespace InterfazObrilia
             // e.g. 21.005m gives "21.01" or "21.00" depending on midpoint rounding.
             get
             {
-                return string.Format(new System.Globalization.CultureInfo("en-US"), "{0:0.00}", this.AmountDecimal);
+                return string.Format(new System.Globalization.CultureInfo(Utils.Constants.CULTURE_INFO_ENUS), "{0:0.00}", this.AmountDecimal);
             }
         }
 
@@ -32,7 +32,7 @@ namespace InterfazObrilia
         /// <param name="line">Datos de la línea de factura de donde calcular detalle de impuestos</param>
         public IVAJSON(IFacturaLinea line)
         {
-            this.Percentage = string.Format(new System.Globalization.CultureInfo("en-US"), "{0:0.00}", line.Impuesto);
+            this.Percentage = string.Format(new System.Globalization.CultureInfo(Utils.Constants.CULTURE_INFO_ENUS), "{0:0.00}", line.Impuesto);
             this.AmountDecimal = line.TotalImpuesto;
         }
 

@@ -25,8 +25,8 @@ namespace InterfazObrilia
             this.MerchantId = dTO.CodigoComercio;
             this.Terminal = dTO.Terminal;
             // A document is either a sale or a return. Cancellations use the other constructor.
-            if (!factura.TipoDocumentoEsDevolucion) this.SaleTicketType = "SALE";
-            else this.SaleTicketType = "RETURN";
+            if (!factura.TipoDocumentoEsDevolucion) this.SaleTicketType = Utils.Constants.COD_SALE_TICKET_TYPE;
+            else this.SaleTicketType = Utils.Constants.COD_RETURN_TICKET_TYPE;
 
             this.Invoice = new List<InvoiceJSON>() { new InvoiceJSON(factura, dTO)  };
         }
@@ -40,7 +40,7 @@ namespace InterfazObrilia
             this.Terminal = terminal;
             // For cancellations, Merchant.SiTefCode and MerchantId both come from MerchantId in
             // the parameters.
-            this.SaleTicketType = "CANCELLED";
+            this.SaleTicketType = Utils.Constants.COD_CANCELLED_TICKET_TYPE;
 
             this.Invoice = new List<InvoiceJSON>() { new InvoiceJSON(serie, numero, esDevolucion, fechaAnulacion) };
         }
@@ -70,14 +70,14 @@ namespace InterfazObrilia
         {
             this.SiTefCode = dto.SiTefCode;
             this.DocumentMerchant = dto.CodigoComercio;
-            this.DocumentMerchantType = "CUIT";
+            this.DocumentMerchantType = Utils.Constants.DOCUMENT_MERCHANT_TYPE_CUIT;
         }
 
         public MerchantJSON(string sitefcode, string documentmerchant)
         {
             this.SiTefCode = sitefcode;
             this.DocumentMerchant = documentmerchant;
-            this.DocumentMerchantType = "CUIT";
+            this.DocumentMerchantType = Utils.Constants.DOCUMENT_MERCHANT_TYPE_CUIT;
         }
 
         public string SiTefCode { get; set; }
@@ -92,7 +92,7 @@ namespace InterfazObrilia
             this.InvoiceNumber = new InvoiceNumberJSON(fact);
             this.Date = dto.FechaTransaccion;
             this.Time = dto.TiempoTransaccion;
-            this.PriceList = "Publico";
+            this.PriceList = Utils.Constants.PRICE_LIST_TYPE_PUBLICO;
             this.Customer = new CustomerJSON();
 
             // Productos de la transaccion
@@ -102,7 +102,7 @@ namespace InterfazObrilia
             // keep the two consistent.
             IVAJSON iva = new IVAJSON()
             {
-                Percentage = string.Format(new CultureInfo("en-US"), "{0:0.00}", fact.TotalImpuestos < 0.01m ? 0d : fact.ImpuestoEmpresaTasa),
+                Percentage = string.Format(new CultureInfo(Utils.Constants.CULTURE_INFO_ENUS), "{0:0.00}", fact.TotalImpuestos < 0.01m ? 0d : fact.ImpuestoEmpresaTasa),
                 AmountDecimal = fact.TotalImpuestos < 0.01m ? 0m : fact.TotalImpuestos
             };
               
@@ -125,13 +125,13 @@ namespace InterfazObrilia
             }
 
             // A net total under one cent, including zero or a negative amount, is sent as 0.01.
-            this.SubTotal = string.Format(new CultureInfo("en-US"), "{0:0.00}", fact.TotalNeto < 0.01m ? 0.01m : fact.TotalNeto);
-            this.DiscountPercentage = string.Format(new CultureInfo("en-US"), "{0:0.00}", fact.DescuentoTotalPorcentaje);
+            this.SubTotal = string.Format(new CultureInfo(Utils.Constants.CULTURE_INFO_ENUS), "{0:0.00}", fact.TotalNeto < 0.01m ? 0.01m : fact.TotalNeto);
+            this.DiscountPercentage = string.Format(new CultureInfo(Utils.Constants.CULTURE_INFO_ENUS), "{0:0.00}", fact.DescuentoTotalPorcentaje);
             // The discount amount is sent only when there is a percentage. Otherwise "0" is sent
             // even if line discounts exist.
             if (fact.DescuentoTotalPorcentaje > 0)
             {
-                this.DiscountAmount = string.Format(new CultureInfo("en-US"), "{0:0.00}", fact.TotalDescuentos);
+                this.DiscountAmount = string.Format(new CultureInfo(Utils.Constants.CULTURE_INFO_ENUS), "{0:0.00}", fact.TotalDescuentos);
             }
             else
             {
@@ -139,7 +139,7 @@ namespace InterfazObrilia
             }
             this.OtherTaxes = "0"; // OPCIONAL
 
-            this.AmountTotal = string.Format(new CultureInfo("en-US"), "{0:0.00}", fact.TotalFinalIVAIncl);
+            this.AmountTotal = string.Format(new CultureInfo(Utils.Constants.CULTURE_INFO_ENUS), "{0:0.00}", fact.TotalFinalIVAIncl);
         }
 
         /// <summary>
@@ -149,8 +149,8 @@ namespace InterfazObrilia
         public InvoiceJSON(string serie, string numero, bool esDevolucion, DateTime fecha)
         {
             this.InvoiceNumber = new InvoiceNumberJSON(serie, numero, esDevolucion);
-            this.Date = fecha.ToString("yyyyMMdd");
-            this.Time = fecha.ToString("HHmmss");
+            this.Date = fecha.ToString(Utils.Constants.DATE_FORMAT);
+            this.Time = fecha.ToString(Utils.Constants.TIME_FORMAT);
             this.PriceList = "";
             this.Customer = new CustomerJSON();
             this.Products = new List<ProductsJSON>() { new ProductsJSON() };
@@ -188,28 +188,28 @@ namespace InterfazObrilia
             this.Number = fact.NumeroInterno.ToString().PadLeft(8, '0');
 
             this.InvoiceDeliveryMethod = GetDocumentType(fact.TipoDocumentoModo);
-            this.DocumentType = fact.TipoDocumentoEsDevolucion ? "NC_EFACTURA" : "EFACTURA";
+            this.DocumentType = fact.TipoDocumentoEsDevolucion ? Utils.Constants.TIPO_DOCUMENTO_NC_EFACTURA : Utils.Constants.TIPO_DOCUMENTO_EFACTURA;
         }
 
         public InvoiceNumberJSON(string serie, string numero, bool esDevolucion)
         {
             // Cancellations are always reported as type "B" and as a fiscal printer document,
             // whatever the original document was.
-            this.Type = "B";
+            this.Type = Utils.Constants.INVOICE_TYPE_B;
             this.FiscalPointSaleNumber = serie.PadLeft(5, '0');
             this.Number = numero.PadLeft(8, '0');
-            this.InvoiceDeliveryMethod = "FISCAL_PRINTER";
-            this.DocumentType = "EFACTURA";
-            if (esDevolucion) this.DocumentType = "NC_EFACTURA";
+            this.InvoiceDeliveryMethod = Utils.Constants.INVOICE_DELIVERY_METHOD_FISCAL;
+            this.DocumentType = Utils.Constants.TIPO_DOCUMENTO_EFACTURA;
+            if (esDevolucion) this.DocumentType = Utils.Constants.TIPO_DOCUMENTO_NC_EFACTURA;
         }
 
         private string GetDocumentType(ModoTipoDocumento modo)
         {
             // This depends on the enum order. Every value from Electronica up to
             // ElectronicaExportacion counts as electronic.
-            if (modo >= ModoTipoDocumento.Electronica && modo <= ModoTipoDocumento.ElectronicaExportacion) return "ELECTRONIC_INVOICE";
-            else if (modo == ModoTipoDocumento.Manual) return "MANUAL_INVOICE";
-            else return "FISCAL_PRINTER";
+            if (modo >= ModoTipoDocumento.Electronica && modo <= ModoTipoDocumento.ElectronicaExportacion) return Utils.Constants.DOCUMENT_TYPE_ELECTRONIC_INVOICE;
+            else if (modo == ModoTipoDocumento.Manual) return Utils.Constants.DOCUMENT_TYPE_MANUAL_INVOICE;
+            else return Utils.Constants.DOCUMENT_TYPE_FISCAL_PRINTER;
         }
 
         public string Type { get; set; }

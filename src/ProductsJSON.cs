@@ -55,13 +55,13 @@ namespace InterfazObrilia
             this.Quantity = line.Cantidad.ToString();
             // The en-US culture forces a dot decimal separator whatever the machine culture is,
             // e.g. 1234.5 becomes "1234.50" with no grouping.
-            this.Price = string.Format(new System.Globalization.CultureInfo("en-US"), "{0:0.00}", line.PrecioLineaImpuestoInc);
-            this.DiscountPercentage = string.Format(new System.Globalization.CultureInfo("en-US"), "{0:0.00}", line.Descuento);
+            this.Price = string.Format(new System.Globalization.CultureInfo(Utils.Constants.CULTURE_INFO_ENUS), "{0:0.00}", line.PrecioLineaImpuestoInc);
+            this.DiscountPercentage = string.Format(new System.Globalization.CultureInfo(Utils.Constants.CULTURE_INFO_ENUS), "{0:0.00}", line.Descuento);
             // Discount amount is the tax-included unit price times the quantity minus the line
             // total, e.g. 2 x 121.00 - 217.80 = 24.20; it comes out negative if the total is higher.
             decimal importeDescuento = line.PrecioLineaImpuestoInc * line.Cantidad - line.TotalLinea;
-            this.DiscountAmount = string.Format(new System.Globalization.CultureInfo("en-US"), "{0:0.00}", importeDescuento);
-            this.Amount = string.Format(new System.Globalization.CultureInfo("en-US"), "{0:0.00}", line.TotalLinea);
+            this.DiscountAmount = string.Format(new System.Globalization.CultureInfo(Utils.Constants.CULTURE_INFO_ENUS), "{0:0.00}", importeDescuento);
+            this.Amount = string.Format(new System.Globalization.CultureInfo(Utils.Constants.CULTURE_INFO_ENUS), "{0:0.00}", line.TotalLinea);
         }
 
         /// <summary>

@@ -17,7 +17,7 @@ namespace InterfazObrilia.Utils
         public const string DATE_FORMAT = "yyyyMMdd";
         public const string TIME_FORMAT = "HHmmss";
         /// <summary>
-        /// Culture name matching the en-US culture the DTOs build inline for dot-decimal amounts.
+        /// Culture whose dot decimal separator the amounts are formatted with.
         /// </summary>
         public const string CULTURE_INFO_ENUS = "en-US";
         public const string TIPO_VENTA_CREDITO = "C";
